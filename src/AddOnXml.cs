@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Xml.Serialization;
 
 namespace AiAircraftTweaker
@@ -46,6 +47,26 @@ namespace AiAircraftTweaker
         public override string ToString()
         {
             return addonName;
+        }
+
+        /// <summary>
+        /// Writes the file back to path when a component was switched: active ones under
+        /// AddOn.Component, the others under AddOn.Component.Disabled.
+        /// </summary>
+        public void Write()
+        {
+            if (!components.Exists(c => !c.active) && !disabledComponents.Exists(c => c.active))
+            {
+                return;
+            }
+            List<AddonComponent> all = new List<AddonComponent>(components);
+            all.AddRange(disabledComponents);
+            components = all.FindAll(c => c.active);
+            disabledComponents = all.FindAll(c => !c.active);
+            using (StreamWriter writer = new StreamWriter(path))
+            {
+                new XmlSerializer(typeof(AddOnXml)).Serialize(writer, this);
+            }
         }
     }
 }

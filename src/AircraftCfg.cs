@@ -81,6 +81,35 @@ namespace AiAircraftTweaker
                 {
                     isPilotable = false;
                 }
+
+                // One livery per [fltsim.N], from the raw text after '=' (StringValue would turn
+                // texture=1 into "1.000").
+                foreach (CfgSection section in sections)
+                {
+                    if (section.title.ToLower().StartsWith("[fltsim."))
+                    {
+                        Livery livery = new Livery(aircraftdir, FileName);
+                        foreach (string line in section.body)
+                        {
+                            string[] parts = line.Split('=');
+                            if (parts.Length < 2)
+                            {
+                                continue;
+                            }
+                            string value = parts[1].Trim();
+                            switch (parts[0].Trim().ToLower())
+                            {
+                                case "title": livery.title = value; break;
+                                case "ui_variation": livery.uiVariation = value; break;
+                                case "model": livery.modelName = value; break;
+                                case "texture": livery.textureName = value; break;
+                                case "panel": livery.panelName = value; break;
+                            }
+                        }
+                        livery.DetermineModelType();
+                        liveryData.Add(livery);
+                    }
+                }
             }
         }
 
@@ -121,7 +150,7 @@ namespace AiAircraftTweaker
                 CfgSection brakes = GetSection("brakes");
                 if (brakes != null)
                 {
-                    // InsertLine shifts every later body line down by one.
+                    // InsertLine shifts every later body line, section and property down by one.
                     InsertLine(brakes.lineNumber + 1, "toe_brakes_scale=0.5");
                     customprops.Add(new ConfigProperty(brakes.lineNumber + 1, "toe_brakes_scale=0.5"));
                 }
@@ -130,7 +159,7 @@ namespace AiAircraftTweaker
                     AddLine("");
                     AddLine("[brakes]");
                     AddLine("toe_brakes_scale=0.5");
-                    customprops.Add(new ConfigProperty(body.Count, "toe_brakes_scale=0.5"));
+                    customprops.Add(new ConfigProperty(body.Count - 1, "toe_brakes_scale=0.5"));
                 }
             }
         }
@@ -154,7 +183,7 @@ namespace AiAircraftTweaker
                     AddLine("");
                     AddLine("[generalenginedata]");
                     AddLine("min_throttle_limit=-0.25");
-                    customprops.Add(new ConfigProperty(body.Count, "min_throttle_limit=-0.25"));
+                    customprops.Add(new ConfigProperty(body.Count - 1, "min_throttle_limit=-0.25"));
                 }
             }
         }

@@ -40,7 +40,6 @@ namespace AiAircraftTweaker
                 customprops = new List<ConfigProperty>();
                 sections = new List<CfgSection>();
                 ReadData();
-                ParseCfgSections();
             }
         }
 
@@ -60,7 +59,6 @@ namespace AiAircraftTweaker
                 customprops = new List<ConfigProperty>();
                 sections = new List<CfgSection>();
                 ReadData();
-                ParseCfgSections();
                 ParseProperties(propertiesToRead);
             }
         }
@@ -166,6 +164,7 @@ namespace AiAircraftTweaker
                     }
                 }
             }
+            configFile = new FileInfo(fileName);
         }
 
         /// <summary>
@@ -200,6 +199,7 @@ namespace AiAircraftTweaker
                     section.WriteClean(sw);
                 }
             }
+            configFile = new FileInfo(fileName);
         }
 
         /// <summary>
@@ -359,6 +359,7 @@ namespace AiAircraftTweaker
         /// <summary>
         /// Grows body by repeating its last line, then shifts every line from index on down by one;
         /// body must not be empty. Example: lines A,B,C with InsertLine(1, X) give A,X,B,C.
+        /// Sections and properties at or below index move down with their lines.
         /// </summary>
         public void InsertLine(int index, string line)
         {
@@ -368,6 +369,22 @@ namespace AiAircraftTweaker
                 body[i] = body[i - 1];
             }
             body[index] = line;
+            HashSet<ConfigProperty> props = new HashSet<ConfigProperty>(customprops);
+            foreach (CfgSection section in sections)
+            {
+                if (section.lineNumber >= index)
+                {
+                    section.lineNumber++;
+                }
+                props.UnionWith(section.properties);
+            }
+            foreach (ConfigProperty prop in props)
+            {
+                if (prop.lineNumber >= index)
+                {
+                    prop.lineNumber++;
+                }
+            }
         }
 
         public void ReplaceLine(int index, string line)

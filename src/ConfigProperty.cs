@@ -59,6 +59,7 @@ namespace AiAircraftTweaker
             set
             {
                 this.dValue = value;
+                this.dValueSet = true;
             }
         }
 

@@ -85,9 +85,8 @@ namespace AiAircraftTweaker {
                 textureDirectory = aircraftdir.FullName +
                   Path.DirectorySeparatorChar +
                   "texture";
-                // An empty textureName gives the plain "texture" folder; a null textureName throws
-                // here, which hasTextureDirectory avoids but getThumbnailFile does not.
-                if (textureName.Length > 0)
+                // An empty or missing textureName gives the plain "texture" folder.
+                if (textureName != null && textureName.Length > 0)
                     textureDirectory += "." + textureName;
             }
 
@@ -176,7 +175,7 @@ namespace AiAircraftTweaker {
             if (modelCfg.Exists)
             {
                 // We want to keep it all, so no need for the complicated stuff.
-                String[] content = File.ReadAllLines(modelCfg.FullName, MainDialog.GetEncoding(modelCfg.FullName));
+                String[] content = File.ReadAllLines(modelCfg.FullName, Simulator.GetEncoding(modelCfg.FullName));
                 String modelPath = null;
                 // Find the path/filename of the model.
                 foreach (String line in content)

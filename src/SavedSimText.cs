@@ -38,8 +38,8 @@ namespace AiAircraftTweaker
                         // "[Sim.01]" both match.
                         if (line.ToLower().Contains("[sim.0".ToLower()))
                         {
-                            // When an inner loop stops, line still holds the header it stopped at,
-                            // and the checks below test that same line. A section that directly
+                            // When an inner loop stops, line still holds the header it stopped at
+                            // (or null at the end of the file), and the checks below test that same line. A section that directly
                             // follows in the order Sim.0, Main, ResourcePath, ObjectFile is
                             // therefore read too. A header reached out of that order, or after
                             // [ObjectFile], is passed when the outer loop reads the next line.
@@ -63,7 +63,7 @@ namespace AiAircraftTweaker
                             }
                         }
 
-                        if (line.ToLower().Contains("[Main".ToLower()))
+                        if (line != null && line.ToLower().Contains("[Main".ToLower()))
                         {
                             while ((line = sr.ReadLine()) != null)
                             {
@@ -100,7 +100,7 @@ namespace AiAircraftTweaker
                             }
                         }
 
-                        if (line.ToLower().Contains("[ResourcePath".ToLower()))
+                        if (line != null && line.ToLower().Contains("[ResourcePath".ToLower()))
                         {
                             while ((line = sr.ReadLine()) != null)
                             {
@@ -123,7 +123,7 @@ namespace AiAircraftTweaker
                             }
                         }
 
-                        if (line.ToLower().Contains("[ObjectFile".ToLower()))
+                        if (line != null && line.ToLower().Contains("[ObjectFile".ToLower()))
                         {
                             while ((line = sr.ReadLine()) != null)
                             {

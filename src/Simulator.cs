@@ -6,6 +6,11 @@ using System.Xml.Serialization;
 
 namespace AiAircraftTweaker {
     /// <summary>
+    /// The kinds of simulator install that Simulator knows how to search.
+    /// </summary>
+    public enum SIMULATOR { P3DV1, P3DV2, P3DV3, P3DV4, FSW }
+
+    /// <summary>
     /// Builds the list of folders that hold aircraft for one simulator, from its install folder,
     /// its main config file and its add-on config files.
     /// </summary>
@@ -195,7 +200,15 @@ namespace AiAircraftTweaker {
                                 XmlSerializer xmlReadr = new XmlSerializer(typeof(AddOnXml));
                                 using (StreamReader fReadr = new StreamReader(fName)) {
                                     AddOnXml xmlConfig = (AddOnXml) xmlReadr.Deserialize(fReadr);
+                                    xmlConfig.path = fName;
+                                    xmlConfig.package = package;
+                                    package.addonXml = xmlConfig;
+                                    foreach (AddonComponent addon in xmlConfig.disabledComponents) {
+                                        addon.package = package;
+                                    }
                                     foreach (AddonComponent addon in xmlConfig.components) {
+                                        addon.package = package;
+                                        addon.active = true;
                                         if (addon.Category.ToLower().Equals("simobjects")) {
                                             dir = addon.Path;
                                             // Handle relative paths
@@ -219,7 +232,7 @@ namespace AiAircraftTweaker {
         /// Detects the encoding from a byte order mark; files without one, or missing files, fall
         /// back to the system ANSI code page.
         /// </summary>
-        public Encoding GetEncoding(String filename) {
+        public static Encoding GetEncoding(String filename) {
             if (!File.Exists(filename)) {
                 return Encoding.Default;
             }
