@@ -43,7 +43,7 @@ namespace AiAircraftTweaker
         public MainDialog()
         {
             Text = "AI Aircraft Tweaker";
-            Size = new Size(1100, 700);
+            Size = new Size(1200, 700);
             simulatorBox.DropDownStyle = ComboBoxStyle.DropDownList;
             foreach (SIMULATOR type in Enum.GetValues(typeof(SIMULATOR)))
             {
@@ -451,7 +451,7 @@ namespace AiAircraftTweaker
             list.Dock = DockStyle.Fill;
             foreach (string column in columns)
             {
-                list.Columns.Add(column, 90);
+                list.Columns.Add(column, 120);
             }
             return list;
         }
