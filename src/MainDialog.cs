@@ -53,7 +53,7 @@ namespace AiAircraftTweaker
             installFolderBox.Width = 250;
             configFileBox.Width = 250;
             filterBox.TextChanged += (s, e) => ShowLiveries();
-            FlowLayoutPanel top = Row(NewLabel("Simulator"), simulatorBox, NewLabel("Install folder"), installFolderBox,
+            FlowLayoutPanel top = Row(DockStyle.Top, NewLabel("Simulator"), simulatorBox, NewLabel("Install folder"), installFolderBox,
                 NewLabel("Config file"), configFileBox,
                 NewButton("Scan", () => Scan((SIMULATOR)simulatorBox.SelectedItem, installFolderBox.Text, configFileBox.Text)),
                 NewLabel("Filter"), filterBox);
@@ -69,7 +69,7 @@ namespace AiAircraftTweaker
             side.Width = 260;
             side.Controls.Add(propertyList);
             side.Controls.Add(thumbnailBox);
-            side.Controls.Add(Row(valueBox, NewButton("Set value", () =>
+            side.Controls.Add(Row(DockStyle.Bottom, valueBox, NewButton("Set value", () =>
             {
                 AircraftCfg cfg = AircraftOf(SelectedLivery);
                 if (cfg != null && propertyList.SelectedItems.Count > 0)
@@ -78,11 +78,10 @@ namespace AiAircraftTweaker
                     ShowSelected();
                 }
             })));
-            side.Controls[2].Dock = DockStyle.Bottom;
             TabPage aircraftPage = new TabPage("Aircraft");
             aircraftPage.Controls.Add(liveryList);
             aircraftPage.Controls.Add(side);
-            aircraftPage.Controls.Add(Row(
+            aircraftPage.Controls.Add(Row(DockStyle.Bottom,
                 NewButton("Add radios", () => Tweak(a => a.AddRadios())),
                 NewButton("Add toe brakes", () => Tweak(a => a.AddToeBrakes())),
                 NewButton("Add min throttle", () => Tweak(a => a.AddMinThrottle())),
@@ -93,14 +92,12 @@ namespace AiAircraftTweaker
                 NewButton("Restore original", () => Tweak(a => Restore(a))),
                 cleanBox,
                 NewButton("Save", () => Save(cleanBox.Checked))));
-            aircraftPage.Controls[2].Dock = DockStyle.Bottom;
 
             TabPage addonPage = new TabPage("Add-ons");
             addonList.CheckBoxes = true;
             addonList.ItemChecked += (s, e) => SetActive(e.Item.Tag, e.Item.Checked);
             addonPage.Controls.Add(addonList);
-            addonPage.Controls.Add(Row(NewButton("Save add-ons", () => SaveAddons())));
-            addonPage.Controls[1].Dock = DockStyle.Bottom;
+            addonPage.Controls.Add(Row(DockStyle.Bottom, NewButton("Save add-ons", () => SaveAddons())));
 
             TabPage scenarioPage = new TabPage("Missions and flights");
             scenarioPage.Controls.Add(scenarioList);
@@ -474,10 +471,10 @@ namespace AiAircraftTweaker
             return button;
         }
 
-        private static FlowLayoutPanel Row(params Control[] controls)
+        private static FlowLayoutPanel Row(DockStyle dock, params Control[] controls)
         {
             FlowLayoutPanel row = new FlowLayoutPanel();
-            row.Dock = DockStyle.Top;
+            row.Dock = dock;
             row.AutoSize = true;
             row.Controls.AddRange(controls);
             return row;

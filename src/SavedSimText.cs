@@ -39,7 +39,8 @@ namespace AiAircraftTweaker
                         if (line.ToLower().Contains("[sim.0".ToLower()))
                         {
                             // When an inner loop stops, line still holds the header it stopped at
-                            // (or null at the end of the file), and the checks below test that same line. A section that directly
+                            // (or null at the end of the file), and the checks below test that
+                            // same line. A section that directly
                             // follows in the order Sim.0, Main, ResourcePath, ObjectFile is
                             // therefore read too. A header reached out of that order, or after
                             // [ObjectFile], is passed when the outer loop reads the next line.
