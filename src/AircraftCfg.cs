@@ -193,15 +193,16 @@ namespace AiAircraftTweaker
         {
             CfgSection exitsSection = GetSection("exits");
             // Runs only when [exits] has no live properties, as RemoveExits leaves it. Each line
-            // from the header on that starts with '//' or '--' loses those two characters and is
-            // registered again, e.g. "// number_of_exits = 1" becomes "number_of_exits = 1".
+            // from the header on that starts with '//' or '--' and holds a key=value loses those two
+            // characters and is registered again, e.g. "// number_of_exits = 1" becomes
+            // "number_of_exits = 1". Other comment lines stay comments.
             if (exitsSection != null && exitsSection.properties.Count == 0)
             {
                 changed = true;
                 for (int i = exitsSection.lineNumber + 1; i < body.Count; i++)
                 {
                     string line = body[i];
-                    if (line.Trim().StartsWith("//") || line.Trim().StartsWith("--"))
+                    if ((line.Trim().StartsWith("//") || line.Trim().StartsWith("--")) && line.Contains("="))
                     {
                         body[i] = line.Trim().Substring(2).Trim();
                         exitsSection.properties.Add(new ConfigProperty(i, body[i]));
@@ -230,9 +231,9 @@ namespace AiAircraftTweaker
             if (exitsSection != null)
             {
                 changed = true;
-                // section.body starts with the header line itself, so the loop starts one line
-                // below it.
-                for (int i = exitsSection.lineNumber + 1; i < exitsSection.lineNumber + exitsSection.body.Count; i++)
+                // section.body leaves out whole-line comments, so the loop runs from one line below
+                // the header up to the next header.
+                for (int i = exitsSection.lineNumber + 1; i < body.Count && !body[i].Trim().StartsWith("["); i++)
                 {
                     string line = body[i];
                     if (!line.Trim().StartsWith("//") && !line.Trim().StartsWith("--") && line.Length > 0)

@@ -76,7 +76,9 @@ namespace AiAircraftTweaker
             cleaned.Clear();
             sections.Clear();
             customprops.Clear();
-            using (StreamReader sr = new StreamReader(configFile.FullName))
+            // Read in the ANSI code page that Write uses; a byte order mark still selects UTF-8 or
+            // UTF-16.
+            using (StreamReader sr = new StreamReader(configFile.FullName, System.Text.Encoding.Default, true))
             {
                 string line;
                 int b = 0;

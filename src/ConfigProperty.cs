@@ -42,13 +42,13 @@ namespace AiAircraftTweaker
             {
                 if (!dValueSet)
                 {
-                    dValueSet = true;
                     try
                     {
                         // Parsed with en-US format, so the decimal separator is '.' whatever the
-                        // machine's culture. A failed parse leaves dValue unchanged but still
-                        // marks it as read.
+                        // machine's culture. A failed parse leaves dValue unchanged and unmarked,
+                        // so StringValue still gives the text.
                         this.dValue = double.Parse(sValue.Trim(), culture.NumberFormat);
+                        dValueSet = true;
                     }
                     catch
                     {

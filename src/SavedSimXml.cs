@@ -21,7 +21,8 @@ namespace AiAircraftTweaker
             base.fileName = filename;
 
             // Up to five attempts, 250 ms apart, since the sim may hold the file open. Errors from
-            // each attempt are swallowed.
+            // each attempt are swallowed, but when the file could not be opened at all, the last
+            // error is thrown. A file that opens but does not parse gives empty values.
             int retryCtr = 0;
             while (retryCtr < 5)
             {
@@ -50,6 +51,10 @@ namespace AiAircraftTweaker
 
                 catch
                 {
+                    if (retryCtr == 5 && fltdoc == null)
+                    {
+                        throw;
+                    }
                     Thread.Sleep(250);
                 }
             }

@@ -259,11 +259,10 @@ namespace AiAircraftTweaker {
                         if (startBytes[0] == 0xfe && startBytes[1] == 0xff) {
                             return Encoding.BigEndianUnicode; //UTF-16BE
                         } else {
-                            // This is the UTF-32 big-endian mark, yet Encoding.UTF32 is
-                            // little-endian; the FF FE check above also catches the little-endian
-                            // UTF-32 mark first.
+                            // This is the UTF-32 big-endian mark; the FF FE check above also
+                            // catches the little-endian UTF-32 mark first.
                             if (startBytes[0] == 0 && startBytes[1] == 0 && startBytes[2] == 0xfe && startBytes[3] == 0xff) {
-                                return Encoding.UTF32;
+                                return new UTF32Encoding(true, true);
                             } else {
                                 return Encoding.Default;
                             }

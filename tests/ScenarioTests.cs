@@ -22,7 +22,7 @@ namespace AiAircraftTweaker.Tests
         }
 
         [Fact]
-        public void TextReaderIgnoresComments()
+        public void TextReaderIgnoresCommentsAndReadsToTheEnd()
         {
             string file = Path.GetTempFileName();
             File.WriteAllLines(file, new[] { "// [Sim.0]", "[Main]", "Title=Kept", "// Title=Commented", "; Title=Commented",
@@ -32,6 +32,9 @@ namespace AiAircraftTweaker.Tests
             Assert.Null(flight.Aircraft);
             Assert.Equal("Kept", flight.Title);
             Assert.Equal("Kept", flight.Description);
+
+            File.WriteAllLines(file, new[] { "[Sim.0]", "Sim=Last section" });
+            Assert.Equal("Last section", new SavedSimText(file).Aircraft);
         }
     }
 }

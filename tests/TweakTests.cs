@@ -116,17 +116,19 @@ namespace AiAircraftTweaker.Tests
         }
 
         [Fact]
-        public void AppendedToeBrakesTakeAValueSetBeforeSaving()
+        public void AppendedSectionsTakeValuesSetBeforeSaving()
         {
             StandIn sim = new StandIn();
             AircraftCfg airliner = sim.Aircraft("Airliner");
             airliner.AddToeBrakes();
+            airliner.AddMinThrottle();
             sim.Dialog.SetValue(airliner, airliner.GetCustomProperty("toe_brakes_scale"), "0.8");
+            sim.Dialog.SetValue(airliner, airliner.GetCustomProperty("min_throttle_limit"), "-0.4");
             sim.Dialog.Save(false);
 
             string[] lines = File.ReadAllLines(airliner.FileName);
-            Assert.Equal("toe_brakes_scale=0.800", lines.Last());
-            Assert.Equal("[brakes]", lines[lines.Length - 2]);
+            Assert.Equal(new[] { "[brakes]", "toe_brakes_scale=0.800", "", "[generalenginedata]", "min_throttle_limit=-0.400" },
+                lines.Skip(lines.Length - 5));
         }
 
         [Fact]
