@@ -189,7 +189,7 @@ namespace AiAircraftTweaker
         }
 
         //Exits
-        public void ReactivateExists()
+        public void ReactivateExits()
         {
             CfgSection exitsSection = GetSection("exits");
             // Runs only when [exits] has no live properties, as RemoveExits leaves it. Each line
@@ -223,7 +223,7 @@ namespace AiAircraftTweaker
 
         /// <summary>
         /// Comments out every non-empty line of [exits] that is not already commented. It then
-        /// clears the properties so that ReactivateExists sees the section as disabled.
+        /// clears the properties so that ReactivateExits sees the section as disabled.
         /// </summary>
         public void RemoveExits()
         {

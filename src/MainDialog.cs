@@ -86,7 +86,7 @@ namespace AiAircraftTweaker
                 NewButton("Add toe brakes", () => Tweak(a => a.AddToeBrakes())),
                 NewButton("Add min throttle", () => Tweak(a => a.AddMinThrottle())),
                 NewButton("Remove exits", () => Tweak(a => a.RemoveExits())),
-                NewButton("Reactivate exits", () => Tweak(a => a.ReactivateExists())),
+                NewButton("Reactivate exits", () => Tweak(a => a.ReactivateExits())),
                 NewButton("Disable/enable aircraft", () => Tweak(a => Toggle(a))),
                 NewButton("Disable/enable AI sound", () => Tweak(a => Toggle(SoundOf(a)))),
                 NewButton("Restore original", () => Tweak(a => Restore(a))),

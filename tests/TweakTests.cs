@@ -153,7 +153,7 @@ namespace AiAircraftTweaker.Tests
             StandIn sim = new StandIn();
             AircraftCfg trainer = sim.Aircraft("Trainer");
             trainer.RemoveExits();
-            trainer.ReactivateExists();
+            trainer.ReactivateExits();
             Assert.True(trainer.HasExits);
             sim.Dialog.Save(false);
 
